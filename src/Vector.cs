@@ -21,7 +21,7 @@ namespace TaldaRa.Calc
 
 		#region constructors
 		public Vector(int elements)
-			: this(elements, 0)
+			: this(elements, 0.0)
 		{
 
 		}
@@ -159,12 +159,12 @@ namespace TaldaRa.Calc
 		#region Special vector types
 		public static Vector zeros(double elements)
 		{
-			var vect = new Vector((int)elements, 0) { };
+			var vect = new Vector((int)elements, 0.0) { };
 			return vect;
 		}
 		public static Vector ones(int elements)
 		{
-			var vect = new Vector(elements, 1) { };
+			var vect = new Vector(elements, 1.0) { };
 			return vect;
 		}
 		public static Vector rand(int elements)
