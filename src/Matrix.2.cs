@@ -364,7 +364,7 @@ namespace TaldaRa.Calc
 		/// </summary>
 		public static Vector linspace(double start, double end, int count)
 		{
-			var vector = new Vector(count);
+			var vector = new Vector(Math.Max(count, 0));
 			if (count > 0)
 			{
 				double val = start;
