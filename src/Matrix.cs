@@ -1203,11 +1203,11 @@ namespace TaldaRa.Calc
             }
             else if (R1 == R2 && C1 == C2)
             {
-                result = new Matrix3D(R1, C1, 1);
+                result = new Matrix3D(new Matrix[] { M1 - M2.getPage(1) });
             }
             else if (R1 == 1 && C2 == 1) // row matrix and column vector
             {
-                Matrix Mtemp = new Matrix(R2, C1);
+                Matrix Mtemp = M1 - M2.getPage(1);  // Matrix minus Matrix broadcasts the row and column
 
                 result = new Matrix3D(new Matrix[] { Mtemp });
             }
@@ -1221,11 +1221,23 @@ namespace TaldaRa.Calc
             }
             else if (R1 == R2)
             {
+                // Page k holds M1 minus column k of M2's first page.
                 result = new Matrix3D(R1, C1, C2);
+                Matrix P = M2.getPage(1);
+                for (int r = 1; r <= R1; r++)
+                    for (int c = 1; c <= C1; c++)
+                        for (int k = 1; k <= C2; k++)
+                            result.setAt(r, c, k, M1[r][c] - P[r][k]);
             }
             else if (C1 == C2)
             {
+                // Page k holds M1 minus row k of M2's first page.
                 result = new Matrix3D(R1, C1, R2);
+                Matrix P = M2.getPage(1);
+                for (int r = 1; r <= R1; r++)
+                    for (int c = 1; c <= C1; c++)
+                        for (int k = 1; k <= R2; k++)
+                            result.setAt(r, c, k, M1[r][c] - P[k][c]);
             }
             else
             { throw new System.ArgumentException(@"Matrix subtraction incompatible with Matrix sizes"); }
