@@ -7,8 +7,6 @@ namespace TaldaRa.Calc.Tests
 {
     public class MatrixTests
     {
-        static readonly double inf = double.PositiveInfinity;
-
         // det 3; with b = (1, 2, 3) the solution is (6, -7, -1). Pivoting keeps its rows in place.
         static Matrix A => M(R(4, 3, 2), R(2, 1, 3), R(3, 2, 1));
         // A with rows 1 and 2 swapped: decompose swaps them back, so perm is {2, 1, 3}.

@@ -7,8 +7,6 @@ namespace TaldaRa.Calc.Tests
 {
     public class VectorTests
     {
-        static readonly double inf = double.PositiveInfinity;
-
         [Fact]
         public void V1_BuildVectors()
         {
