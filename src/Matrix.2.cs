@@ -359,8 +359,9 @@ namespace TaldaRa.Calc
 	{
 		/// <summary>
 		/// The first value is start, and each later value adds (end - start) / (count - 1). For (0,
-		/// 1, 5) the step is 0.25, giving 0, 0.25, 0.5, 0.75, 1. The loop stops once a value lands
-		/// within 0.001 of end. A count of zero or less returns an empty vector.
+		/// 1, 5) the step is 0.25, giving 0, 0.25, 0.5, 0.75, 1. The loop stops once count values
+		/// are written, so a count of one gives just start. A count of zero or less returns an empty
+		/// vector.
 		/// </summary>
 		public static Vector linspace(double start, double end, int count)
 		{
@@ -371,7 +372,7 @@ namespace TaldaRa.Calc
 				double delta = (end - start) / (count - 1);
 				int pos = 1;
 				vector[1] = start;
-				while (Math.Abs(val - end) > 0.001)
+				while (pos < count)
 				{
 					val += delta;
 					vector[++pos] = val;

@@ -11,6 +11,9 @@ namespace TaldaRa.Calc.Tests
         public void U1_Linspace()
         {
             Assert.Equal(V(0, 0.25, 0.5, 0.75, 1), MatrixUtils.linspace(0, 1, 5));
+            // Every entry is filled however small the step, and a count of one gives start.
+            Assert.Equal(1.0, MatrixUtils.linspace(0, 1, 2001)[2001], 9);
+            Assert.Equal(V(2), MatrixUtils.linspace(2, 3, 1));
         }
 
         [Theory]
