@@ -1767,9 +1767,9 @@ namespace TaldaRa.Calc
                 return false;
 
             int rows = _data.Length;
-            int cols = this[1].size;
+            int cols = Columns;
             int cotherRows = M.Rows;
-            int cotherCols = M[1].size;
+            int cotherCols = M.Columns;
 
             if (rows != cotherRows || cols != cotherCols)
                 return false;

@@ -299,6 +299,7 @@ namespace TaldaRa.Calc.Tests
         public void M12_ToleranceIsInclusiveAndNullsCompare()
         {
             Assert.True(M(R(0)) == M(R(0.001)));
+            Assert.True(new Matrix(0, 0) == new Matrix(0, 0));
             Matrix none = null;
             Assert.True(none == null);
             Assert.False(none != null);
