@@ -320,7 +320,8 @@ namespace TaldaRa.Calc
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Only the sizes, as Equals lets the elements differ by up to 0.001.
+			return HashCode.Combine(_rows, _cols, _depth);
 		}
 		/// <summary>
 		/// Prints each page under an "ans(:,:,k) =" header, rows on separate lines, with six

@@ -867,7 +867,8 @@ namespace TaldaRa.Calc
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Only the shape, as Equals lets the elements differ by up to 0.001.
+            return HashCode.Combine(Rows, Columns);
         }
 
         public double[][] ToArray()

@@ -818,7 +818,8 @@ namespace TaldaRa.Calc
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Only the size, as Equals lets the elements differ by up to 0.001.
+			return size;
 		}
 		#endregion
 	}
