@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 
 namespace TaldaRa.Calc
@@ -278,7 +277,6 @@ namespace TaldaRa.Calc
             {
                 for (int j = 1; j <= this.Columns; j++)
                 {
-                    var currentValue = this[i][j];
                     output[i][j] = callback(this[i][j]);
                 }
             }
@@ -406,7 +404,6 @@ namespace TaldaRa.Calc
                         double total =0;
                         for (int j = 1; j <= this.Columns; j++)
                         {
-                            double valueThis = this[i][j];
                             total += this[i][j];
                         }
 
@@ -430,7 +427,7 @@ namespace TaldaRa.Calc
                             total += this[i][j];
                         }
 
-                        output[j] = total / count; ;
+                        output[j] = total / count;
                     }
                 }
             }
@@ -938,7 +935,7 @@ namespace TaldaRa.Calc
             }
             else
             {
-                throw new System.ArgumentException(@"Matrix addition incompatible with Matrix sizes"); ;
+                throw new System.ArgumentException(@"Matrix addition incompatible with Matrix sizes");
             }
             return M;
         }
@@ -1292,8 +1289,7 @@ namespace TaldaRa.Calc
         public static Matrix operator -(Matrix m)
         {
             // Element-wise negation into a new matrix; the operand is left unchanged.
-            Matrix pM = null;
-            pM = new Matrix(m.Rows, m.Columns);
+            Matrix pM = new Matrix(m.Rows, m.Columns);
 
             for (int i = 1; i <= m.Rows; i++)
             {
