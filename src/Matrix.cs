@@ -160,7 +160,7 @@ namespace TaldaRa.Calc
         {
             // Bypasses the filling constructor, because every row is replaced by a random vector
             // anyway.
-            Matrix selfie = new Matrix
+            Matrix result = new Matrix
             {
                 _data = new Vector[rows],
                 _rows = rows,
@@ -168,9 +168,9 @@ namespace TaldaRa.Calc
             };
             for (int i = 0; i < rows; i++)
             {
-                selfie._data[i] = Vector.rand(cols);
+                result._data[i] = Vector.rand(cols);
             }
-            return selfie;
+            return result;
         }
 
         /// <summary>
@@ -181,9 +181,9 @@ namespace TaldaRa.Calc
         public static explicit operator Matrix(double scalar)
         {
             // A 1x1 matrix, which operator + and operator - then treat as a scalar.
-            Matrix selfie = new Matrix(1,1);
-            selfie[1][1] = scalar;
-            return selfie;
+            Matrix result = new Matrix(1,1);
+            result[1][1] = scalar;
+            return result;
         }
 
         /// <summary>
@@ -195,14 +195,14 @@ namespace TaldaRa.Calc
         public static explicit operator Matrix(Vector vect)
         {
             // Gives a 1 x size row matrix, with the row copied into a new Vector.
-            Matrix selfie = new Matrix
+            Matrix result = new Matrix
             {
                 _data = new Vector[1],
                 _rows = 1,
                 _cols = vect.size
             };
-            selfie._data[0] = new Vector(vect);
-            return selfie;
+            result._data[0] = new Vector(vect);
+            return result;
         }
 
         #endregion
@@ -1353,12 +1353,12 @@ namespace TaldaRa.Calc
         /// <summary>
         /// Multiplies elements of the matrix by the scalar.
         /// </summary>
-        /// <param name="Matrix"></param>
+        /// <param name="m"></param>
         /// <param name="scalar"></param>
         /// <returns></returns>
-        public static Matrix operator *(Matrix Matrix, double scalar)
+        public static Matrix operator *(Matrix m, double scalar)
         {
-            return scalar * Matrix;
+            return scalar * m;
         }
 
         /// <summary>
@@ -1439,10 +1439,10 @@ namespace TaldaRa.Calc
             {
                 for (int j = 1; j <= Columns; ++j)
                 {
-                    double thisValue = m[i][j];
+                    double denominator = m[i][j];
                     // A zero divisor gives +Infinity even for a zero or negative numerator, so 0/0
                     // is +Infinity here rather than NaN.
-                    result[i][j] = thisValue != 0 ? this[i][j] / thisValue : double.PositiveInfinity;
+                    result[i][j] = denominator != 0 ? this[i][j] / denominator : double.PositiveInfinity;
                 }
             }
             return result;
@@ -1730,16 +1730,16 @@ namespace TaldaRa.Calc
             // Equals decides.
             if (((System.Object)objA == null) || ((System.Object)objB == null))
             {
-                bool dodgyReturn = true;
+                bool result = true;
                 if (((System.Object)objA == null) && ((System.Object)objB != null))
                 {
-                    dodgyReturn = false;
+                    result = false;
                 }
                 else if (((System.Object)objA != null) && ((System.Object)objB == null))
                 {
-                    dodgyReturn = false;
+                    result = false;
                 }
-                return dodgyReturn;
+                return result;
             }
             return objA.Equals(objB);
         }
@@ -1765,10 +1765,10 @@ namespace TaldaRa.Calc
 
             int rows = _data.Length;
             int cols = Columns;
-            int cotherRows = M.Rows;
-            int cotherCols = M.Columns;
+            int otherRows = M.Rows;
+            int otherCols = M.Columns;
 
-            if (rows != cotherRows || cols != cotherCols)
+            if (rows != otherRows || cols != otherCols)
                 return false;
 
             for (int row = 1; row <= rows; row++)
