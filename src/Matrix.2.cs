@@ -4,7 +4,7 @@ using System.Text;
 
 namespace TaldaRa.Calc
 {
-	#region Matrix3D software
+	#region Matrix3D
 	/// <summary>
 	/// A three-dimensional block of doubles indexed [row, column, page]. The public accessors take
 	/// one-based indices and subtract one before touching the array.
@@ -126,18 +126,15 @@ namespace TaldaRa.Calc
 		/// </summary>
 		public static Matrix3D Identity(int rows)
 		{
-			var M3D = new Matrix3D(rows, rows, rows, 1.0);
-			return M3D;
+			return new Matrix3D(rows, rows, rows, 1.0);
 		}
 		public static Matrix3D zeros(int rows, int cols, int depth)
 		{
-			var M3D = new Matrix3D(rows, cols, depth, 0.0);
-			return M3D;
+			return new Matrix3D(rows, cols, depth, 0.0);
 		}
 		public static Matrix3D ones(int rows, int cols, int depth)
 		{
-			var M3D = new Matrix3D(rows, cols, depth, 1.0);
-			return M3D;
+			return new Matrix3D(rows, cols, depth, 1.0);
 		}
 		/// <summary>
 		/// Each element is a cryptographically sourced value in [0, 1).
@@ -303,7 +300,7 @@ namespace TaldaRa.Calc
 			if (obj == null)
 				return false;
 			var other = obj as Matrix3D;
-			if (other == (Matrix3D)null)
+			if (other == null)
 				return false;
 
 			// The sizes must match exactly. Element values only need to agree to within 0.001, so

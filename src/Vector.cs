@@ -67,7 +67,7 @@ namespace TaldaRa.Calc
 		{
 			_data = new double[data.Length];
 			for (int n = 0; n < data.Length; n++)
-				_data[n] = (float)data[n];
+				_data[n] = data[n];
 
 		}
 		/// <summary>
@@ -105,8 +105,7 @@ namespace TaldaRa.Calc
 		/// </summary>
 		public static explicit operator Vector(double scalar)
 		{
-			var M = new Vector(1) { [1] = scalar };
-			return M;
+			return new Vector(1) { [1] = scalar };
 		}
 		public int size { get { return _data.Length; } }
 		public double this[int indexBase1]
@@ -159,17 +158,15 @@ namespace TaldaRa.Calc
 		#region Special vector types
 		public static Vector zeros(double elements)
 		{
-			var vect = new Vector((int)elements, 0.0) { };
-			return vect;
+			return new Vector((int)elements, 0.0);
 		}
 		public static Vector ones(int elements)
 		{
-			var vect = new Vector(elements, 1.0) { };
-			return vect;
+			return new Vector(elements, 1.0);
 		}
 		public static Vector rand(int elements)
 		{
-			var vect = new Vector(elements) { };
+			var vect = new Vector(elements);
 
 			for (int n = 1; n <= elements; n++)
 				vect[n] = SecureRandomGenerator.NextDouble();
@@ -799,7 +796,7 @@ namespace TaldaRa.Calc
 		{
 			Vector other = obj as Vector;
 
-			if (other == (Vector)null)
+			if (other == null)
 			{
 				return false;
 			}
