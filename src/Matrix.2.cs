@@ -310,7 +310,7 @@ namespace TaldaRa.Calc
 			for (int d = 0; d < _depth; d++)
 				for (int r = 0; r < _rows; r++)
 					for (int c = 0; c < _cols; c++)
-						if (Math.Abs(_data[r, c, d] - other._data[r, c, d]) >= 0.001)
+						if (Math.Abs(_data[r, c, d] - other._data[r, c, d]) >= DoubleExtensions.epsilon)
 							return false;
 			return true;
 		}

@@ -1778,7 +1778,7 @@ namespace TaldaRa.Calc
                     // Strictly greater than, so a difference of exactly 0.001 still counts as
                     // equal. A NaN on either side compares false here, so NaN elements do not by
                     // themselves make the matrices unequal.
-                    if (Math.Abs(this[row][col] - M[row][col]) > 0.001)
+                    if (Math.Abs(this[row][col] - M[row][col]) > DoubleExtensions.epsilon)
                         return false;
                 }
             }

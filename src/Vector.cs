@@ -204,7 +204,7 @@ namespace TaldaRa.Calc
 		{
 			int count = 0;
 			for (int n = 0; n < _data.Length; n++)
-				if (Math.Abs(_data[n]) <= 0.001)
+				if (Math.Abs(_data[n]) <= DoubleExtensions.epsilon)
 					count++;
 			return count;
 		}
@@ -805,7 +805,7 @@ namespace TaldaRa.Calc
 				return false;
 			var result = true;
 			for (int n = 0; n < size; n++)
-				if (Math.Abs(_data[n] - other._data[n]) > 0.001)
+				if (Math.Abs(_data[n] - other._data[n]) > DoubleExtensions.epsilon)
 				{
 					result = false;
 					break;
